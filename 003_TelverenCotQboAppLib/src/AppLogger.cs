@@ -219,7 +219,7 @@ namespace Telveren.Cot.Qbo.AppLib
         /// <param name="message"></param>
         /// <param name="loggingType"></param>
         /// <param name="fmtParms"></param>
-        public static void LogError(string message, Type loggingType = null, object[] fmtParams = null)
+        public static void LogError(string message, Type loggingType = null, params object[] fmtParams)
         {
             lock (m_logger)
             {

@@ -64,8 +64,8 @@ namespace Telveren.Cot.Qbo.Plugin
                     QboPluginSettings.SetLogLevel((int)Logger.LogLevel.Debug);
                 if (temp.Equals(Logger.LogLevels[Logger.LogLevel.Information]))
                     QboPluginSettings.SetLogLevel((int)Logger.LogLevel.Information);
-                if (temp.Equals(Logger.LogLevels[Logger.LogLevel.Warning]))
-                    QboPluginSettings.SetLogLevel((int)Logger.LogLevel.Warning);
+                if (temp.Equals(Logger.LogLevels[Logger.LogLevel.None]))
+                    QboPluginSettings.SetLogLevel((int)Logger.LogLevel.None);
                 if (temp.Equals(Logger.LogLevels[Logger.LogLevel.Error]))
                     QboPluginSettings.SetLogLevel((int)Logger.LogLevel.Error);
                 QboPluginSettings.SetCefClearCache(clearSessionCheckbox.Checked);

@@ -234,7 +234,7 @@ namespace Telveren.Cot.Qbo.PluginLib
             }
         }
 
-        public static void LogError(string message, Type loggingType = null, object[] fmtParams = null)
+        public static void LogError(string message, Type loggingType = null, params object[] fmtParams)
         {
             lock (m_logger) { m_logger.WriteMessage(LogLevel.Error, message, loggingType, fmtParams); }
         }

@@ -144,7 +144,7 @@ namespace Telveren.Cot.Qbo.PluginLib
         public string[] FakeScanList { get; set; }
 
         /// <summary>
-        /// Built from PluginDataFolder() plus the file name, for example "...\\Example
+        /// Built from PluginDataFolder() plus the file name, for example "...\\Northwind
         /// Imaging\\PluginForQBO\\QboPluginSettings.xml".
         /// </summary>
         [XmlIgnore]
@@ -394,7 +394,7 @@ namespace Telveren.Cot.Qbo.PluginLib
             }
 
             // path to the plug-in working directory
-            appDataFolder += "Example Imaging\\PluginForQBO\\";
+            appDataFolder += "Northwind Imaging\\PluginForQBO\\";
             return appDataFolder;
         }
 
@@ -418,7 +418,7 @@ namespace Telveren.Cot.Qbo.PluginLib
                 appDataFolder += "\\";
             }
 
-            appDataFolder += "Example Imaging\\CaptureOnTouch\\COTDB40\\Output";
+            appDataFolder += "Northwind Imaging\\CaptureOnTouch\\COTDB40\\Output";
             return appDataFolder;
         }
 
