@@ -197,14 +197,13 @@ namespace Telveren.Cot.Qbo.PluginLib
         {
             lock (m_singletonLock)
             {
-                // Checks the stored value against the Logger enum before asking Logger for the
-                // name.
+                // Checks the stored value against the Logger enum before naming it.
                 if (!Enum.IsDefined(typeof(Logger.LogLevel), GetLogLevel()))
                 {
                     return "Invalid Log Level";
                 }
 
-                return Logger.GetLogLevelEnum();
+                return Logger.LogLevels[(Logger.LogLevel)GetLogLevel()];
             }
         }
 
@@ -618,9 +617,7 @@ namespace Telveren.Cot.Qbo.PluginLib
                 }
                 catch (Exception exception)
                 {
-                    // Formats the message before passing it on, which differs from the
-                    // format-and-arguments calls used elsewhere.
-                    Logger.LogError(string.Format("{0}: {1}", typeof(QboPluginSettings), new object[] { "Import", exception.Message }));
+                    Logger.LogError("{0}: {1}", typeof(QboPluginSettings), "Import", exception.Message);
                     throw;
                 }
             }
