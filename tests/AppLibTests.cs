@@ -38,7 +38,9 @@ namespace Tests
             AppLogger.LogDebug("debug " + marker);
             AppLogger.LogInformation("info " + marker);
             AppLogger.LogError("{0}: {1}", typeof(AppLibTests), "error " + marker, "two\r\nlines");
+            AppLogger.LogError("{no arguments} " + marker);
             string log = Env.AppLog(Env.InProcessHome);
+            Assert.Contains("Error, {no arguments} " + marker, log);
             Assert.DoesNotContain("debug " + marker, log);
             Assert.DoesNotContain("info " + marker, log);
             Assert.Contains("Error, error " + marker + ": two lines, Tests.AppLibTests", log);

@@ -234,8 +234,11 @@ namespace Tests
             Logger.LogDebug("debug " + marker);
             Logger.LogInformation("info " + marker);
             Logger.LogError("{0}: {1}", typeof(PluginTests), "error " + marker, "two\r\nlines");
+            Logger.LogError("{no arguments} " + marker);
             string log = Env.Log(Env.InProcessHome, DateTime.Now.ToString("yyMMdd") + ".log");
-            Assert.DoesNotContain(" " + marker, log.Replace("error " + marker, ""));
+            Assert.Contains("Error, {no arguments} " + marker, log);
+            Assert.DoesNotContain("debug " + marker, log);
+            Assert.DoesNotContain("info " + marker, log);
             Assert.Contains("Error, error " + marker + ": two lines, Tests.PluginTests", log);
         }
 

@@ -166,7 +166,7 @@ namespace Telveren.Cot.Qbo.AppLib
                 int logLevel = QboPluginSettings.GetLogLevel();
                 if (logLevel > 0 && (int)level <= logLevel )
                 {
-                    if (fmtParams != null)
+                    if (fmtParams != null && fmtParams.Length > 0)
                     {
                         for (int i = 0; i < fmtParams.Length; i++)
                             if (fmtParams[i] is string)

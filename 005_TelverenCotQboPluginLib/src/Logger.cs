@@ -184,7 +184,7 @@ namespace Telveren.Cot.Qbo.PluginLib
                 if (level_i > 0 && (int)level <= level_i)
                 {
                     // If format parameters provided apply these to the string now
-                    if (fmtParams != null)
+                    if (fmtParams != null && fmtParams.Length > 0)
                     {
                         for (int i = 0; i < fmtParams.Length; i++)
                         {
