@@ -138,6 +138,13 @@ namespace Tests
                 Find<Button>(dialog, "ButtonCancel").PerformClick();
             });
             Assert.Equal(before, File.ReadAllText(Path.Combine(data, "QboPluginSettings.xml")));
+
+            File.WriteAllText(Path.Combine(data, "QboPluginSettings.xml"), "<QboPluginSettings><Zoom>9");
+            WithDialog(dialog =>
+            {
+                Assert.True(Find<CheckBox>(dialog, "clearSessionCheckbox").Checked);
+                Find<Button>(dialog, "ButtonCancel").PerformClick();
+            });
         }
 
         [Fact]
@@ -207,9 +214,11 @@ namespace Tests
             Assert.Equal(66, QboPluginSettings.GetZoom());
             Assert.Equal("66", Env.ReadSettings(data).Element("Zoom").Value);
 
-            Assert.ThrowsAny<Exception>(() => plugin.Import(Env.NewHome()));
-            Assert.Contains("Import: ", Env.PluginLog(Env.InProcessHome));
+            QboPluginSettings.SetZoom(90);
+            Assert.Throws<FileNotFoundException>(() => plugin.Import(Env.NewHome()));
+            Assert.Contains("Import: QboPluginSettings.xml not found in ", Env.PluginLog(Env.InProcessHome));
             Assert.Equal("66", Env.ReadSettings(data).Element("Zoom").Value);
+            Assert.Equal(90, QboPluginSettings.GetZoom());
         }
 
         [Fact]
@@ -250,6 +259,11 @@ namespace Tests
             var defaults = Env.ReadSettings(Env.DataFolder(home));
             Assert.Equal("80", defaults.Element("Zoom").Value);
             Assert.Equal("1", defaults.Element("LogLevel").Value);
+
+            string broken = Env.NewHome();
+            File.WriteAllText(Path.Combine(Env.DataFolder(broken), "QboPluginSettings.xml"), "<QboPluginSettings><Zoom>9");
+            Assert.Contains("Log Level: 1 (Error)" + Environment.NewLine + "Zoom Level: 80", Env.Run(broken, "CotHost.exe", "summary"));
+            Assert.Equal("<QboPluginSettings><Zoom>9", File.ReadAllText(Path.Combine(Env.DataFolder(broken), "QboPluginSettings.xml")));
 
             Store();
             QboPluginSettings.SetZoom(40);

@@ -42,6 +42,12 @@ namespace Tests
             Assert.Contains("Error, Main: Arguments missing", log);
             Assert.DoesNotContain("Debug,", log);
             Assert.DoesNotContain("Info,", log);
+
+            string broken = Env.NewHome();
+            File.WriteAllText(Path.Combine(Env.DataFolder(broken), "QboPluginSettings.xml"), "<QboPluginSettings><Zoom>9");
+            Env.Run(broken, "QboCotApp.exe");
+            Assert.Contains("Error, Import: ", Env.AppLog(broken));
+            Assert.Contains("Error, Main: Arguments missing", Env.AppLog(broken));
         }
 
         [Fact]

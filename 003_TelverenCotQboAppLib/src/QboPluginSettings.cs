@@ -381,15 +381,13 @@ namespace Telveren.Cot.Qbo.AppLib
 
                     if ((m_settings == null) || (forced))
                     {
-                        // With no file, defaults are built in memory only and nothing is written
-                        // here; SaveCurrent creates the file later.
-                        if (!File.Exists(pluginSettingsPath))
-                            CreateNewSettingsFile();
-                        else
-                            m_settings = new QboPluginSettings();
+                        // Defaults are built in memory only and nothing is written here;
+                        // SaveCurrent creates the file later.
+                        CreateNewSettingsFile();
 
                         // LoadFromFile returns null only when the file is absent, so the defaults
-                        // survive; a file that fails to parse throws into the catch below.
+                        // survive; a file that fails to parse throws into the catch below and
+                        // leaves the defaults in place.
                         m_settings = LoadFromFile(pluginSettingsPath) ?? m_settings;
                     }
                     // Runs on every Load, cached or not, so zoom and log level are normalised even

@@ -181,15 +181,15 @@ namespace Telveren.Cot.Qbo.AppLib
 
                 byte[] response = client.UploadFile(serverAddress, "Post", filePath.StrFilePath);
 
-                // ASCII decoding turns any non-ASCII byte in the response into '?', so non-ASCII
-                // characters in the filename or message are not preserved.
-                string json_decoded = Encoding.ASCII.GetString(response);
+                // The JSON response is UTF-8, so non-ASCII characters in the filename or message
+                // are preserved.
+                string json_decoded = Encoding.UTF8.GetString(response);
 
                 AppLogger.LogDebug("UploadFile : json Response=" + json_decoded, this.GetType());
 
                 dynamic data = new JavaScriptSerializer().DeserializeObject(json_decoded);
-                // The deserialized object is a dictionary. A missing "result" key throws, and the
-                // exception is not a WebException, so it leaves this method uncaught.
+                // The deserialized object is a dictionary. A body that is not JSON or lacks the
+                // "result" key throws, and the catch below makes that file an error entry.
                 string result = (string)(data)["result"];
 
                 AppLogger.LogDebug("UploadFile : result=" + result, this.GetType());
@@ -246,6 +246,12 @@ namespace Telveren.Cot.Qbo.AppLib
                     cotJsonResult.uploadstatuscode = (int)ex.Status;
                     cotJsonResult.uploadresponsetext = ex.Message;
                 }
+            }
+            catch (Exception ex)
+            {
+                AppLogger.LogInformation("UploadFile : Failed to read the server's response for " + filePath.FileName + ", cause: " + ex.ToString(), this.GetType());
+                cotJsonResult.result = "error";
+                cotJsonResult.uploadresponsetext = ex.Message;
             }
             finally
             {
@@ -393,8 +399,8 @@ namespace Telveren.Cot.Qbo.AppLib
                 {
                     FilePath[] filePaths = FilePaths.Files;
 
-                    // Logs Length before the null check that follows.
-                    AppLogger.LogDebug("CheckDocument() filePaths length=" + filePaths.Length, this.GetType());
+                    // Logs an empty length when filePaths is null.
+                    AppLogger.LogDebug("CheckDocument() filePaths length=" + filePaths?.Length, this.GetType());
 
                     if (filePaths != null)
                     {

@@ -78,7 +78,7 @@ namespace Telveren.Cot.Qbo.Plugin
                 this.Invoke(new MethodInvoker(
                     delegate
                     {
-                        System.Windows.Forms.MessageBox.Show(this, fe.Message, String.Format("Invalid {0} or {1}", zoomLevelLabel, logLevelLabel), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        System.Windows.Forms.MessageBox.Show(this, fe.Message, String.Format("Invalid {0} or {1}", zoomLevelLabel.Text, logLevelLabel.Text), MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }));
             }
         }

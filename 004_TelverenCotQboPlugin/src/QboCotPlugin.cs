@@ -73,7 +73,9 @@ namespace Telveren.Cot.Qbo.Plugin
         public int /* int */  ShowCommonSetting(System.IntPtr /* UInt32 */ hWindow)
         {
             Logger.LogDebug("ShowCommonSetting(IntPtr hWindow)", this.GetType());
-            // A new dialog is made each time, so Load rereads the current stored settings.
+            // A new dialog is made each time, so Load rereads the current stored settings. The
+            // previous one is released first.
+            if (m_qboConfigDialog != null) m_qboConfigDialog.Dispose();
             m_qboConfigDialog = new QboConfigurationDialog();
             // Wrapping the host's raw handle makes the host window the owner. The dialog is then
             // modal to that window and centered on it.
@@ -212,11 +214,12 @@ namespace Telveren.Cot.Qbo.Plugin
                     }
                     catch (Exception ex)
                     {
-                        Logger.LogError($"Execute: Exception Process Return Code = {process.ExitCode}");
                         Logger.LogError("Execute: Exception = " + ex.Message + " : " + ex.StackTrace, null);
                         try
                         {
                             process.CloseMainWindow();
+                            // A process that never started or still runs has no exit code.
+                            Logger.LogError($"Execute: Exception Process Return Code = {process.ExitCode}");
                         }
                         catch
                         {

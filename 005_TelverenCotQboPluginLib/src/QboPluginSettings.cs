@@ -281,7 +281,16 @@ namespace Telveren.Cot.Qbo.PluginLib
             {
                 // The latest data is read from the XML file for this variable.
                 // and manages the object that is cached in this class
-                QboPluginSettings savedSettings = LoadFromFile(PluginSettingsPath);
+                QboPluginSettings savedSettings;
+                try
+                {
+                    savedSettings = LoadFromFile(PluginSettingsPath);
+                }
+                catch (Exception)
+                {
+                    // A file that fails to parse, already logged, leaves the value in memory.
+                    savedSettings = Settings;
+                }
                 // Takes the value from disk rather than memory, so edits made to the file while
                 // the program runs are seen. The cached copy is then updated to match.
                 bool latestCefClearCache = savedSettings.CefClearCache;
@@ -423,8 +432,8 @@ namespace Telveren.Cot.Qbo.PluginLib
 
         /// <summary>
         /// A null or blank path uses the default location. Any other path forces a reload even when
-        /// settings are already cached. Exceptions are only logged at debug level, so a failed load
-        /// leaves m_settings as it was, possibly null.
+        /// settings are already cached. Exceptions are only logged at debug level, so a file that
+        /// fails to parse leaves the defaults in m_settings.
         /// </summary>
         private static void Load(string pluginSettingsPath = null)
         {
@@ -449,7 +458,9 @@ namespace Telveren.Cot.Qbo.PluginLib
                         // exists file
                         if (File.Exists(pluginSettingsPath))
                         {
-                            m_settings = new QboPluginSettings();
+                            // Defaults in memory only, so they stay if the file fails to parse,
+                            // and the file itself is left as it is.
+                            CreateNewSettingsFile(false);
                         }
                         else
                         {
@@ -459,7 +470,8 @@ namespace Telveren.Cot.Qbo.PluginLib
                         }
 
                         // Replaces the cached object with what was read. LoadFromFile returns null
-                        // when the file is absent.
+                        // when the file is absent, and a file that fails to parse throws into the
+                        // catch below, leaving the defaults.
                         m_settings = LoadFromFile(pluginSettingsPath);
                     }
 
@@ -484,7 +496,7 @@ namespace Telveren.Cot.Qbo.PluginLib
             SetLogLevel(GetLogLevel());
         }
 
-        private static void CreateNewSettingsFile()
+        private static void CreateNewSettingsFile(bool saveFile = true)
         {
             m_settings = new QboPluginSettings
             {
@@ -499,7 +511,10 @@ namespace Telveren.Cot.Qbo.PluginLib
                 FakeScanList = DefaultFakeScanList
             };
 
-            SaveCurrent();
+            if (saveFile)
+            {
+                SaveCurrent();
+            }
         }
 
         /// <summary>
@@ -610,9 +625,9 @@ namespace Telveren.Cot.Qbo.PluginLib
                 try
                 {
                     // Expects a folder path. The fixed file name is added with a single backslash
-                    // separator. If the file is missing, a null is stored and SaveCurrent then
-                    // throws.
-                    QboPluginSettings settings = LoadFromFile(importFolderPath + (importFolderPath.EndsWith("\\") ? "" : "\\") + FileNameforSettingsData);
+                    // separator. If the file is missing, this throws and the settings are kept.
+                    QboPluginSettings settings = LoadFromFile(importFolderPath + (importFolderPath.EndsWith("\\") ? "" : "\\") + FileNameforSettingsData)
+                        ?? throw new FileNotFoundException(FileNameforSettingsData + " not found in " + importFolderPath);
                     OverrideSettingsAndSave(settings);
                 }
                 catch (Exception exception)
@@ -628,8 +643,9 @@ namespace Telveren.Cot.Qbo.PluginLib
             try
             {
                 // Exports the saved file, not the in-memory values, so changes that were never
-                // saved are not included. This runs outside the lock.
-                QboPluginSettings settings = LoadFromFile(PluginSettingsPath);
+                // saved are not included. This runs outside the lock. With no file yet, Settings
+                // writes it with the defaults and those are exported.
+                QboPluginSettings settings = LoadFromFile(PluginSettingsPath) ?? Settings;
                 string pathWS = exportFolderPath + (exportFolderPath.EndsWith("\\") ? "" : "\\") + FileNameforSettingsData;
                 settings.SerializeToPath(pathWS);
             }

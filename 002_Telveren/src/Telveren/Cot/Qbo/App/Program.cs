@@ -60,7 +60,8 @@ namespace Telveren.Cot.Qbo.App
                         if( assemblyProcess[i].Id != currentProcId )
                         {
                             assemblyProcess[i].CloseMainWindow();
-                            assemblyProcess[i].Kill();
+                            // It may have exited on the close request already.
+                            try { assemblyProcess[i].Kill(); } catch (InvalidOperationException) { }
                             assemblyProcess[i].Dispose();
                         }
                     }
