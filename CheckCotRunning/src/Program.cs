@@ -17,11 +17,11 @@ namespace CheckCotRunning
             {
                 // Matching is by name without the ".exe" extension, so an empty array means not
                 // running.
-                Process[] tDR = Process.GetProcessesByName("TouchDR");
-                if (tDR.Length > 0)
+                Process[] touchDrProcesses = Process.GetProcessesByName("TouchDR");
+                if (touchDrProcesses.Length > 0)
                 {
-                    Process[] ptmsi = Process.GetProcessesByName("msiexec");
-                    foreach (Process msi in ptmsi)
+                    Process[] msiexecProcesses = Process.GetProcessesByName("msiexec");
+                    foreach (Process msi in msiexecProcesses)
                     {
                         // Several msiexec processes can exist; only one with a visible, titled
                         // main window is the installer UI to own the warning.

@@ -441,17 +441,17 @@ namespace Telveren.Cot.Qbo.AppLib
         {
             // Ownership passes to the StreamReader; nulling the variable stops finally from
             // disposing the stream a second time.
-            Stream streamReader = null;
+            Stream stream = null;
             try
             {
                 if (File.Exists(filePath))
                 {
                     XmlSerializer fileSerializer = new XmlSerializer(typeof(QboPluginSettings));
 
-                    streamReader = new FileStream(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
-                    using (StreamReader reader = new StreamReader(streamReader))
+                    stream = new FileStream(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
+                    using (StreamReader reader = new StreamReader(stream))
                     {
-                        streamReader = null;
+                        stream = null;
                         return (QboPluginSettings)fileSerializer.Deserialize(reader);
                     }
                 }
@@ -465,7 +465,7 @@ namespace Telveren.Cot.Qbo.AppLib
             }
             finally
             {
-                streamReader?.Dispose();
+                stream?.Dispose();
             }
             return null;
         }
@@ -473,19 +473,19 @@ namespace Telveren.Cot.Qbo.AppLib
         /// Save to file
         private void SerializeToPath(string path)
         {
-            Stream streamWriter = null;
+            Stream stream = null;
             try
             {
                 XmlSerializer fileSerializer = new XmlSerializer(typeof(QboPluginSettings));
                 bool pathExists = File.Exists(path);
                 // Truncate keeps the existing file but empties it first, so leftover bytes from a
                 // longer earlier save do not remain.
-                streamWriter = new FileStream(path, pathExists ? System.IO.FileMode.Truncate : System.IO.FileMode.Create);
-                using (StreamWriter writer = new StreamWriter(streamWriter))
+                stream = new FileStream(path, pathExists ? System.IO.FileMode.Truncate : System.IO.FileMode.Create);
+                using (StreamWriter writer = new StreamWriter(stream))
                 {
                     // The writer now owns the stream; finally only disposes it if the StreamWriter
                     // constructor threw.
-                    streamWriter = null;
+                    stream = null;
                     fileSerializer.Serialize(writer, this);
                 }
             }
@@ -496,7 +496,7 @@ namespace Telveren.Cot.Qbo.AppLib
             }
             finally
             {
-                streamWriter?.Dispose();
+                stream?.Dispose();
             }
         }
 

@@ -22,9 +22,9 @@ namespace Telveren.Cot.Qbo.Plugin
             zoomLevelUpDown.Value = QboPluginSettings.GetZoom();
 
             logLevelComboBox.Items.Clear();
-            foreach (Logger.LogLevel firstLogLevel in Enum.GetValues(typeof(Logger.LogLevel)))
+            foreach (Logger.LogLevel logLevel in Enum.GetValues(typeof(Logger.LogLevel)))
             {
-                logLevelComboBox.Items.Add(Logger.LogLevels[firstLogLevel]);
+                logLevelComboBox.Items.Add(Logger.LogLevels[logLevel]);
             }
             logLevelComboBox.SelectedItem = QboPluginSettings.GetLogLevelEnum();
 
@@ -57,16 +57,16 @@ namespace Telveren.Cot.Qbo.Plugin
             try
             {
                 QboPluginSettings.SetZoom(decimal.ToInt32(zoomLevelUpDown.Value));
-                String temp = logLevelComboBox.SelectedItem.ToString();
+                String selectedLevel = logLevelComboBox.SelectedItem.ToString();
                 // Maps the shown text back to its level. If no string matches, the stored level is
                 // left as it was.
-                if (temp.Equals(Logger.LogLevels[Logger.LogLevel.Debug]))
+                if (selectedLevel.Equals(Logger.LogLevels[Logger.LogLevel.Debug]))
                     QboPluginSettings.SetLogLevel((int)Logger.LogLevel.Debug);
-                if (temp.Equals(Logger.LogLevels[Logger.LogLevel.Information]))
+                if (selectedLevel.Equals(Logger.LogLevels[Logger.LogLevel.Information]))
                     QboPluginSettings.SetLogLevel((int)Logger.LogLevel.Information);
-                if (temp.Equals(Logger.LogLevels[Logger.LogLevel.None]))
+                if (selectedLevel.Equals(Logger.LogLevels[Logger.LogLevel.None]))
                     QboPluginSettings.SetLogLevel((int)Logger.LogLevel.None);
-                if (temp.Equals(Logger.LogLevels[Logger.LogLevel.Error]))
+                if (selectedLevel.Equals(Logger.LogLevels[Logger.LogLevel.Error]))
                     QboPluginSettings.SetLogLevel((int)Logger.LogLevel.Error);
                 QboPluginSettings.SetCefClearCache(clearSessionCheckbox.Checked);
                 QboPluginSettings.SaveCurrent();

@@ -7,7 +7,7 @@ using Telveren.Cot.Qbo.PluginLib;
 
 namespace Telveren.Cot.Qbo.Plugin
 {
-    #region IComTanslieIF
+    #region QboCotPlugin
 
     /// <summary>
     /// The Guid and ProgId are the COM identity the host uses to create this class, so changing

@@ -178,10 +178,10 @@ namespace Telveren.Cot.Qbo.PluginLib
                 // parameters are treated the same way, directly in the caller's array.
                 message = message.Replace("\r\n", " ");
 
-                int level_i = QboPluginSettings.GetLogLevel();
+                int logLevel = QboPluginSettings.GetLogLevel();
                 // The threshold is read from QboPluginSettings on every call. With Information (2)
                 // configured, Error and Information entries are written and Debug (3) is dropped.
-                if (level_i > 0 && (int)level <= level_i)
+                if (logLevel > 0 && (int)level <= logLevel)
                 {
                     // If format parameters provided apply these to the string now
                     if (fmtParams != null && fmtParams.Length > 0)

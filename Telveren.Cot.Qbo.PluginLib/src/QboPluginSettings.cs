@@ -566,10 +566,10 @@ namespace Telveren.Cot.Qbo.PluginLib
             try
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(QboPluginSettings));
-                bool append = File.Exists(path);
+                bool pathExists = File.Exists(path);
                 // Truncate clears an existing file so that leftover bytes from a longer earlier
                 // version cannot follow the new XML.
-                FileMode mode = append ? FileMode.Truncate : FileMode.Create;
+                FileMode mode = pathExists ? FileMode.Truncate : FileMode.Create;
 
                 stream = new FileStream(path, mode);
                 using (StreamWriter writer = new StreamWriter(stream))
@@ -646,8 +646,8 @@ namespace Telveren.Cot.Qbo.PluginLib
                 // saved are not included. This runs outside the lock. With no file yet, Settings
                 // writes it with the defaults and those are exported.
                 QboPluginSettings settings = LoadFromFile(PluginSettingsPath) ?? Settings;
-                string pathWS = exportFolderPath + (exportFolderPath.EndsWith("\\") ? "" : "\\") + FileNameforSettingsData;
-                settings.SerializeToPath(pathWS);
+                string exportFilePath = exportFolderPath + (exportFolderPath.EndsWith("\\") ? "" : "\\") + FileNameforSettingsData;
+                settings.SerializeToPath(exportFilePath);
             }
             catch (Exception exception)
             {
