@@ -88,7 +88,7 @@ namespace Telveren.Cot.Qbo.App
                     fakeScanEnabled = args != null && args.Length >= 1 && args[0].ToLower().Contains("qbopluginsettings.xml");
                     if (fakeScanEnabled)
                     {
-                        QboPluginSettings.Load(args[0].ToString());
+                        QboPluginSettings.Load(args[0]);
                     }
                     else
                     {
@@ -132,11 +132,8 @@ namespace Telveren.Cot.Qbo.App
                     }
                     for (int i = 0; i < args.Count(); i++)
                     {
-                        AppLogger.LogDebug(string.Format("Main: args[{0}] = {1}",i,args[i].ToString()));
+                        AppLogger.LogDebug(string.Format("Main: args[{0}] = {1}",i,args[i]));
                     }
-
-                    int j = 0;
-                    int arrLen = args.Length;
 
                     if (fakeScanEnabled)
                     {
@@ -147,13 +144,12 @@ namespace Telveren.Cot.Qbo.App
                     {
                         AppLogger.LogInformation("Main: case of COT scan");
                         scannedImages = new string[args.Length];
-                        for (int i = 0; i < arrLen; i++)
+                        for (int i = 0; i < args.Length; i++)
                         {
-                            AppLogger.LogInformation(args[j]);
-                            AppLogger.LogInformation("Main: FileDir = " + Path.GetDirectoryName(args[j]));
-                            AppLogger.LogInformation("Main: FileName = " + Path.GetFileName(args[j]));
-                            scannedImages[i] = args[j];
-                            j++;
+                            AppLogger.LogInformation(args[i]);
+                            AppLogger.LogInformation("Main: FileDir = " + Path.GetDirectoryName(args[i]));
+                            AppLogger.LogInformation("Main: FileName = " + Path.GetFileName(args[i]));
+                            scannedImages[i] = args[i];
                         }
                     }                    
 

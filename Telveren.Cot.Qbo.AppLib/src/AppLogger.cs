@@ -103,7 +103,7 @@ namespace Telveren.Cot.Qbo.AppLib
                 // The parsed date is midnight of that day. With 240314app.log present, 2024-03-14
                 // 18:00 gives 0.75 days and the file is reused. 2024-03-15 09:00 gives 1.375 days,
                 // so a new file is started.
-                if (lastLogTimestamp.HasValue && ((TimeSpan)(timeStamp - lastLogTimestamp.Value)).TotalDays <= 1)
+                if (lastLogTimestamp.HasValue && (timeStamp - lastLogTimestamp.Value).TotalDays <= 1)
                 {
                     timeStamp = lastLogTimestamp.Value;
                 }
@@ -140,7 +140,7 @@ namespace Telveren.Cot.Qbo.AppLib
                 }
             }
             // 20 megabytes
-            if (total > ((Int64)1024 * 1024 * 20))
+            if (total > 1024 * 1024 * 20)
             {
                 foreach (FileInfo file in logFolder.GetFiles("*.log", SearchOption.TopDirectoryOnly))
                 {

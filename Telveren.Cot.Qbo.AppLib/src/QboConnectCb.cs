@@ -30,8 +30,8 @@ namespace Telveren.Cot.Qbo.AppLib
             AppLogger.LogDebug($"screenWidth = {width}, screenHeight = {height}", null, null);
             // These override the designer sizes and always use the primary screen. For 1920x1080:
             // client 1574x972, host 1536x950, leaving a margin around the host at (12,12).
-            this.ClientSize = new Size((int)(((double)width) * 0.82), (int)(((double)height) * 0.90));
-            this.elementHost1.Size = new Size((int)(((double)width) * 0.80), (int)(((double)height) * 0.88));
+            this.ClientSize = new Size((int)(width * 0.82), (int)(height * 0.90));
+            this.elementHost1.Size = new Size((int)(width * 0.80), (int)(height * 0.88));
             AppLogger.LogDebug("QboConnectCb() after InitializeComponent", this.GetType(), null);
         }
         /// <summary>

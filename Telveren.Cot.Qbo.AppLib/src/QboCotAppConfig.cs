@@ -164,9 +164,8 @@ namespace Telveren.Cot.Qbo.AppLib
 
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var message = "LoadConfigurationAtPath Load Exception = " + ex.Message;
                 throw;
             }
 

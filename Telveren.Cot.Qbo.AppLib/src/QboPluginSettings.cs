@@ -179,11 +179,11 @@ namespace Telveren.Cot.Qbo.AppLib
         {
             lock (m_singletonLock)
             {
-                if (logLevel < 0)
+                if (logLevel < (int)AppLogger.LogLevel.None)
                 {
                     logLevel = DefaultLogLevel;
                 }
-                if (logLevel > 3)
+                if (logLevel > (int)AppLogger.LogLevel.Debug)
                 {
                     logLevel = DefaultLogLevel;
                 }

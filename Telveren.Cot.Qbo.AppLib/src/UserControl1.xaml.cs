@@ -25,10 +25,8 @@ namespace Telveren.Cot.Qbo.AppLib
         /// </summary>
         void HandleError(ChromiumWebBrowser cwb, bool redirect)
         {
-            string prefix = "";
-
             // prefix from settings file
-            prefix = QboPluginSettings.GetServerUrl();
+            string prefix = QboPluginSettings.GetServerUrl();
 
             if (redirect)
             {

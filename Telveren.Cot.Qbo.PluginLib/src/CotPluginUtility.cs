@@ -17,7 +17,7 @@ namespace Telveren.Cot.Qbo.PluginLib
         /// </summary>
         private static ulong MAKE_HRESULT(ulong sev, ulong fac, ulong code)
         {
-            return ((ulong)(((sev) << 31) | ((fac) << 16) | ((code))));
+            return (sev << 31) | (fac << 16) | code;
         }
 
         // Return value

@@ -155,8 +155,7 @@ namespace Telveren.Cot.Qbo.PluginLib
                 lock (m_singletonLock)
                 {
                     // The settings path is defined as a Windows shell special folder
-                    string pluginSettingsRoot = PluginDataFolder();
-                    return pluginSettingsRoot + FileNameforSettingsData;
+                    return PluginDataFolder() + FileNameforSettingsData;
                 }
             }
         }
@@ -175,12 +174,12 @@ namespace Telveren.Cot.Qbo.PluginLib
             {
                 // An out-of-range level, below 0 or above 3, falls back to the default (1). It is
                 // not clamped.
-                if (logLevel < 0)
+                if (logLevel < (int)Logger.LogLevel.None)
                 {
                     logLevel = DefaultLogLevel;
                 }
 
-                if (logLevel > 3)
+                if (logLevel > (int)Logger.LogLevel.Debug)
                 {
                     logLevel = DefaultLogLevel;
                 }
