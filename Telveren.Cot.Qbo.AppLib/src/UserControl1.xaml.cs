@@ -45,7 +45,7 @@ namespace Telveren.Cot.Qbo.AppLib
                 // IsLoading false means the whole page, not just one frame, has finished loading.
                 ChromiumWebBrowser cwb = (ChromiumWebBrowser)sender;
 
-                // 3.8.2 enable embedded developer tools if configured
+                // enable embedded developer tools if configured
                 if (QboPluginSettings.GetCefDebugConsole())
                 {
                     AppLogger.LogDebug("UserControl1 OnLoadingStateChanged, enabling debug console", this.GetType());
@@ -83,7 +83,7 @@ namespace Telveren.Cot.Qbo.AppLib
             {
                 ChromiumWebBrowser cwb = (ChromiumWebBrowser)sender;
 
-                // 3.8.2 enable embedded developer tools if configured
+                // enable embedded developer tools if configured
                 if (QboPluginSettings.GetCefDebugConsole())
                 {
                     AppLogger.LogDebug("UserControl1 Browser_FrameLoadEnd, enabling debug console", this.GetType());
@@ -119,7 +119,7 @@ namespace Telveren.Cot.Qbo.AppLib
 
             AppLogger.LogDebug("UserControl1() browser grid children=" + elements, this.GetType());
 
-            // 3.9.5 BUG FIX, due to CefSharp 57 -> 62 upgrade!
+            // BUG FIX, due to CefSharp 57 -> 62 upgrade!
             if (elements.Count > 0)
             {
                 // Takes the browser declared in XAML as the grid's first child. The field is
@@ -132,11 +132,11 @@ namespace Telveren.Cot.Qbo.AppLib
             }
 
 
-            // [2.4] reading launchType and connected values set in plugin.jsp via JS variables on app side.
+            // reading launchType and connected values set in plugin.jsp via JS variables on app side.
             browser.LoadingStateChanged += Browser_OnLoadingStateChanged;
             AppLogger.LogDebug("UserControl1() after setup of LoadingStateChanged", this.GetType());
 
-            // 3.4 handling for special cases of updating a QBO company file or
+            // handling for special cases of updating a QBO company file or
             // overwriting a QBO opening balance
             browser.RequestHandler = new MyRequestHandler();
             AppLogger.LogDebug("UserControl1() after setup of RequestHandler", this.GetType());
@@ -285,7 +285,7 @@ namespace Telveren.Cot.Qbo.AppLib
             try
             {
 
-                // 3.9.2 DON'T ASSUME that window/document are loaded. Sometimes it takes more time
+                // DON'T ASSUME that window/document are loaded. Sometimes it takes more time
                 // and our query fails the first time !
                 for (int i = 0; i < 5; i++)
                 {
@@ -318,7 +318,7 @@ namespace Telveren.Cot.Qbo.AppLib
                     return;
                 }
 
-                // 4.8.7 zoom default value from configuration
+                // zoom default value from configuration
                 int zoom = QboPluginSettings.GetZoom();
                 AppLogger.LogDebug(string.Format("CheckDocument() configured zoom value : {0}", zoom));
                 // Zoom is a percentage, so a configured 125 becomes style.zoom='125%'.
@@ -333,7 +333,7 @@ namespace Telveren.Cot.Qbo.AppLib
                     AppLogger.LogDebug(string.Format("CheckDocument() error setting zoom to {0} via JS, cause=", zoom) + response.Message, this.GetType());
                 }
 
-                // 3.9.8 submit plugin version to JSP as well
+                // submit plugin version to JSP as well
                 System.Version pluginVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
                 string stringVersion = string.Format("{0}.{1}.{2}.{3}", pluginVersion.Major, pluginVersion.Minor, pluginVersion.Build, pluginVersion.Revision.ToString("000"));
                 strJs = "document.getElementById('pluginVersion').value='" + stringVersion + "';";
@@ -562,7 +562,6 @@ namespace Telveren.Cot.Qbo.AppLib
             {
                 using (callback)
                 {
-                    // 3.5
                     callback.Continue(downloadItem.SuggestedFileName, true);
                 }
             }

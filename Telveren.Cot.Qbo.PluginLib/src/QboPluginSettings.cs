@@ -12,13 +12,13 @@ namespace Telveren.Cot.Qbo.PluginLib
     public class QboPluginSettings
     {
         /// <summary>
-        ///  the normal typing can be recognized as singleton patern.
+        /// Guards the single shared instance; every static accessor takes it.
         /// </summary>
         [XmlIgnore]
         private static object m_singletonLock = new object();
 
         /// <summary>
-        /// create the object.
+        /// The single shared instance, loaded on first use.
         /// </summary>
         [XmlIgnore]
         private static QboPluginSettings m_settings;
