@@ -22,20 +22,20 @@ namespace Telveren.Cot.Qbo.Plugin
 
         #region COTPluginIF
 
-        public int /* int */  Connect()
+        public int Connect()
         {
             Logger.LogInformation("===================================================", null);
             Logger.LogInformation("Connect()", this.GetType());
             return CotPluginUtility.S_OK;
         }
 
-        public int /* int */  Disconnect()
+        public int Disconnect()
         {
             Logger.LogInformation("Disconnect()", this.GetType());
             return CotPluginUtility.S_OK;
         }
 
-        public int /* int */  SetLanguageID(UInt16 LanguageID)
+        public int SetLanguageID(UInt16 LanguageID)
         {
             Logger.LogInformation("SetLanguageID(" + LanguageID + ")", this.GetType());
             return CotPluginUtility.S_OK;
@@ -45,32 +45,32 @@ namespace Telveren.Cot.Qbo.Plugin
         /// IDs are handed out, but nothing is stored against them. Settings are shared by every id,
         /// because ShowSetting ignores the id.
         /// </summary>
-        public int /* int */  CreateID(ref System.Guid newid)
+        public int CreateID(ref System.Guid newid)
         {
             newid = Guid.NewGuid();
             Logger.LogDebug("CreateID(ref Guid newid) returned ref Guid " + newid.ToString() + ")", this.GetType());
             return CotPluginUtility.S_OK;
         }
 
-        public int /* int */  DeleteID(System.Guid id)
+        public int DeleteID(System.Guid id)
         {
             Logger.LogDebug("DeleteID(" + id.ToString() + ")", this.GetType());
             return CotPluginUtility.S_OK;
         }
 
-        public int /* int */  CopyID(System.Guid srcid, ref System.Guid dstid)
+        public int CopyID(System.Guid srcid, ref System.Guid dstid)
         {
             dstid = Guid.NewGuid();
             Logger.LogDebug("CopyID(" + srcid.ToString() + "->" + dstid.ToString() + ")", this.GetType());
             return CotPluginUtility.S_OK;
         }
 
-        public int /* int */  ShowSetting(System.Guid id, IntPtr hWindow)
+        public int ShowSetting(System.Guid id, IntPtr hWindow)
         {
             return ShowCommonSetting(hWindow);
         }
 
-        public int /* int */  ShowCommonSetting(System.IntPtr /* UInt32 */ hWindow)
+        public int ShowCommonSetting(System.IntPtr /* UInt32 */ hWindow)
         {
             Logger.LogDebug("ShowCommonSetting(IntPtr hWindow)", this.GetType());
             // A new dialog is made each time, so Load rereads the current stored settings. The
@@ -83,7 +83,7 @@ namespace Telveren.Cot.Qbo.Plugin
             return CotPluginUtility.S_OK;
         }
 
-        public int /* int */  IsSupportedFileType(string Extension, ref bool bEnable)
+        public int IsSupportedFileType(string Extension, ref bool bEnable)
         {
             // The extension arrives without the leading dot. "PDF" is accepted; ".pdf" and null
             // are not.
@@ -161,7 +161,7 @@ namespace Telveren.Cot.Qbo.Plugin
             return sb.ToString();
         }
 
-        public int /* int */  Execute(System.Guid id, string filelist, bool bfiledelete, System.IntPtr /* uint */ hWindow)
+        public int Execute(System.Guid id, string filelist, bool bfiledelete, System.IntPtr /* uint */ hWindow)
         {
             try
             {
@@ -237,7 +237,7 @@ namespace Telveren.Cot.Qbo.Plugin
             return CotPluginUtility.S_OK;
         }
 
-        public int /* int */  SettingsSummary(System.Guid id, ref string Text)
+        public int SettingsSummary(System.Guid id, ref string Text)
         {
             String url = QboPluginSettings.GetServerUrl();
             var ssb = new System.Text.StringBuilder();
@@ -260,34 +260,34 @@ namespace Telveren.Cot.Qbo.Plugin
             return CotPluginUtility.S_OK;
         }
 
-        public int /* int */  Import(string folderPath)
+        public int Import(string folderPath)
         {
             QboPluginSettings.Import(folderPath);
             Logger.LogInformation("Import: Imported settings from \"" + folderPath + "\"", this.GetType());
             return CotPluginUtility.S_OK;
         }
 
-        public int /* int */  Export(string folderPath)
+        public int Export(string folderPath)
         {
             QboPluginSettings.Export(folderPath);
             Logger.LogInformation("Export: Exported settings to \"" + folderPath + "\"", this.GetType());
             return CotPluginUtility.S_OK;
         }
 
-        public int /* int */  ShowLinkButton(System.Guid id, ref bool bShow)
+        public int ShowLinkButton(System.Guid id, ref bool bShow)
         {
             bShow = true;
             return CotPluginUtility.S_OK;
         }
 
-        public int /* int */  LinkLabel(System.Guid id, ref string Text)
+        public int LinkLabel(System.Guid id, ref string Text)
         {
             Text = "Open QuickBooks Online";
 
             return CotPluginUtility.S_OK;
         }
 
-        public int /* int */  ClickedLinkButton(System.Guid id)
+        public int ClickedLinkButton(System.Guid id)
         {
             Process.Start("https://qbo.intuit.com/");  // Open in user web browser.
 
